@@ -14,7 +14,7 @@ namespace SuperHyperCube {
 			var settingsDialog = new SettingsChooser();
 			if(settingsDialog.ShowDialog() == DialogResult.OK) {
 				var settings = settingsDialog.ChosenSettings;
-				var engine = new SuperHyperCube();
+				var engine = new SuperHyperCubeGame();
 				var window = new Window();
 				settings.WindowedHandle = window.Handle;
 				settings.VSync = true;

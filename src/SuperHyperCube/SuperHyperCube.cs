@@ -9,7 +9,7 @@ namespace SuperHyperCube
     /// <remarks>
     /// This is the main class for the game. Contains the startup initializations.
     /// </remarks>
-    public class SuperHyperCube : Core
+    public class SuperHyperCubeGame : Core
     {
         protected override void Initialize()
         {

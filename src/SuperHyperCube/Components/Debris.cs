@@ -194,7 +194,7 @@ namespace SuperHyperCube.Components {
 			if(!ViewState.EyeRender)
 				return;
 
-			if(GameState.Screen == GameScreen.NotPlaying)
+			if(GameState.Screen == GameScreen.PressStart)
 				return;
 
 			if(enabled)

@@ -92,7 +92,7 @@ namespace SuperHyperCube.Components {
 		public override void Draw() {
 			if(!ViewState.EyeRender)
 				return;
-			if(GameState.Screen == GameScreen.MainMenu)
+			if(GameState.Screen == GameScreen.PressStart)
 				return;
 
 			Scene.SetRenderMode(CONST_TV_RENDERMODE.TV_SOLID);
@@ -133,7 +133,7 @@ namespace SuperHyperCube.Components {
 				}
 
 				mesh.ComputeNormals();
-				mesh.SetLightingMode(CONST_TV_LIGHTINGMODE.LIGHTING_MANAGED);
+				mesh.SetLightingMode(CONST_TV_LIGHTINGMODE.TV_LIGHTING_MANAGED);
 				mesh.SetBlendingMode(CONST_TV_BLENDINGMODE.TV_BLEND_ADD);
 
 				DebrisTemplates.Add(mesh);

@@ -162,7 +162,7 @@ namespace SuperHyperCube.Components {
 			MaterialFactory.SetEmissive(material, 0F, 0F, 0F, 1);
 			MaterialFactory.SetDiffuse(material, 0.8F, 0.8F, 0.8F, 1);
 
-			mesh.SetLightingMode(CONST_TV_LIGHTINGMODE.LIGHTING_MANAGED);
+			mesh.SetLightingMode(CONST_TV_LIGHTINGMODE.TV_LIGHTING_MANAGED);
 			mesh.SetMaterial(material);
 
 			mesh.SetShadowCast(true, false);
@@ -268,7 +268,7 @@ namespace SuperHyperCube.Components {
 					oldMovementSpeed = Math.Min(movementSpeed, 10F);
 					movementSpeed = 0;
 					GamePadState.Vibrate(VibrationMotor.LeftLow, 1.0, TimeSpan.FromSeconds(0.4F), true, 4);
-					GamePadState.Vibrate(VibrationMotor.RightHigh, 1.0, TimeSpan.FromSeconds(0.2F));
+					GamePadState.Vibrate(VibrationMotor.RightHigh, 1.0, TimeSpan.FromSeconds(0.2F), false, 1);
 					GameState.WallsInARow = 0;
 					GameState.Multiplier = Math.Max(1, GameState.Multiplier - 2);
 					ViewState.CamShake = new TV_3DVECTOR(RandomHelper.Between(1.5, 2.5), RandomHelper.Between(1.5, 2.5), 0);

@@ -154,7 +154,7 @@ namespace SuperHyperCube.Components
 
             camera.SetPosition(newPosition.x, newPosition.y, newPosition.z);
 
-            if (GameState.Screen != GameplayScreen.Menu)
+            if (GameState.Screen != GameScreen.PressStart)
             {
                 camera.SetLookAt(shake.x / 4.0f, shake.y / 4.0f, PieceState.WallDistance + shake.z / 4.0f);
                 camera.RotateZ(ViewState.Roll);
@@ -172,7 +172,7 @@ namespace SuperHyperCube.Components
             newPosition = position + right * ViewState.EyeSeparation + shake;
             camera.SetPosition(newPosition.x, newPosition.y, newPosition.z);
 
-            if (GameState.Screen != GameplayScreen.Menu)
+            if (GameState.Screen != GameScreen.PressStart)
             {
                 camera.SetLookAt(shake.x / 4.0f, shake.y / 4.0f, PieceState.WallDistance + shake.z / 4.0f);
                 camera.RotateZ(ViewState.Roll);

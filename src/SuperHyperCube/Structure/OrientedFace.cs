@@ -20,7 +20,7 @@ namespace SuperHyperCube.Structure {
 			var t = Vector3.Dot(basis, tangent);
 			if(t == 0) {
 				var b = Vector3.Dot(basis, bitangent);
-				Roll = b > 0 ? FaceRoll.QuarterTurn : FaceRoll.ThreeQuarterTurn;
+				Roll = b > 0 ? FaceRoll.QuarterTurn : FaceRoll.ThreeQuartersTurn;
 			} else {
 				Roll = t > 0 ? FaceRoll.None : FaceRoll.HalfTurn;
 			}
@@ -46,7 +46,7 @@ namespace SuperHyperCube.Structure {
 				case FaceRoll.QuarterTurn: return true;
 				case FaceRoll.HalfTurn: return false;
 				default:
-				case FaceRoll.ThreeQuarterTurn: return true;
+				case FaceRoll.ThreeQuartersTurn: return true;
 			}
 		}
 
@@ -56,7 +56,7 @@ namespace SuperHyperCube.Structure {
 				case FaceRoll.QuarterTurn: return -1;
 				case FaceRoll.HalfTurn: return -1;
 				default:
-				case FaceRoll.ThreeQuarterTurn: return 1;
+				case FaceRoll.ThreeQuartersTurn: return 1;
 			}
 		}
 
@@ -66,7 +66,7 @@ namespace SuperHyperCube.Structure {
 				case FaceRoll.QuarterTurn: return 1;
 				case FaceRoll.HalfTurn: return -1;
 				default:
-				case FaceRoll.ThreeQuarterTurn: return -1;
+				case FaceRoll.ThreeQuartersTurn: return -1;
 			}
 		}
 	}

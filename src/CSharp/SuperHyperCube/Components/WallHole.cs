@@ -31,7 +31,7 @@ namespace SuperHyperCube.Components
 		[ServiceDependency]
 		public IPieceState PieceState { private get; set; }
 
-		public WallHole(ICore core, MovingPiece associatedPiece)
+		public WallHole(ComponentFramework.ICore core, MovingPiece associatedPiece)
 			: base(core)
 		{
             this.associatedPiece = associatedPiece;

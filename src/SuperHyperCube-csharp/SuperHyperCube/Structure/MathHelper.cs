@@ -30,6 +30,11 @@ namespace SuperHyperCube.Structure
             return zero;
         }
 
+        public static float ToRadians(this float degrees)
+        {
+            return degrees * Pi / 180;
+        }
+
         public static float Saturate(float value)
         {
             return MathHelper.Clamp(value, 0, 1);

@@ -307,7 +307,7 @@ internal class IntroLogo : Component {
   /// </param>
   public override void Update(TimeSpan elapsedTime) {
     
-    if (GameState.Screen != GameScreen.Intro) {
+    if (GameState.Screen != GameScreen.PressStart) {
       
       sinceStart = TimeSpan.Zero;
       cube[0].Pitch = (float)Math.PI / 2;
@@ -390,7 +390,7 @@ internal class IntroLogo : Component {
     if (!ViewState.EyeRender)
       return;
 
-    if (GameState.Screen != GameScreen.Intro)
+    if (GameState.Screen != GameScreen.PressStart)
       return;
     
 
@@ -430,7 +430,7 @@ internal class IntroLogo : Component {
   /// </summary>
   public override void PostDraw() {
 
-    if (GameState.Screen != GameScreen.Intro)
+    if (GameState.Screen != GameScreen.PressStart)
       return;
 
     float alpha;
