@@ -83,10 +83,10 @@ namespace MTV3D65
 
 		public void RotateZ(float angle) { rotation.z += angle; }
 
-		/// <summary>Roll about Z, then pitch about X, then yaw about Y, as Direct3D's yaw-pitch-roll.</summary>
+		/// <summary>The turn about X, then about Y, then about Z, each about the world's axis.</summary>
 		public TV_3DMATRIX GetRotationMatrix()
 		{
-			return TV_3DMATRIX.Multiply(TV_3DMATRIX.Multiply(Rotation(rotation.z, 0, 1), Rotation(rotation.x, 1, 2)), Rotation(rotation.y, 2, 0));
+			return TV_3DMATRIX.Multiply(TV_3DMATRIX.Multiply(Rotation(rotation.x, 1, 2), Rotation(rotation.y, 2, 0)), Rotation(rotation.z, 0, 1));
 		}
 
 		/// <summary>Where a point of the mesh stands in the world: scaled and turned about the centre, then moved.</summary>

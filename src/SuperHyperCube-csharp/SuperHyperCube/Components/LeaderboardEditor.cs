@@ -184,7 +184,7 @@ namespace SuperHyperCube.Components
             try
             {
                 var ser = new XmlSerializer(typeof(Leaderboard));
-                using (var stream = File.OpenWrite("Leaderboard.xml"))
+                using (var stream = File.Create("Leaderboard.xml"))
                     ser.Serialize(stream, board);
             }
             catch (Exception)
