@@ -82,7 +82,7 @@ namespace ComponentFramework
 
 			var seen = new HashSet<Service>();
 			foreach (var service in created)
-				Order(service, created, seen);
+				AddAfterDependencies(service, created, seen);
 			foreach (var service in services)
 			{
 				FillDependencies(service);
@@ -100,12 +100,12 @@ namespace ComponentFramework
 		/// <summary>
 		/// Puts a service after the services that it depends on.
 		/// </summary>
-		private void Order(Service service, List<Service> created, HashSet<Service> seen)
+		private void AddAfterDependencies(Service service, List<Service> created, HashSet<Service> seen)
 		{
 			if (!seen.Add(service))
 				return;
 			foreach (var dependency in Dependencies(service))
-				Order(created.First(dependency.PropertyType.IsInstanceOfType), created, seen);
+				AddAfterDependencies(created.First(dependency.PropertyType.IsInstanceOfType), created, seen);
 			services.Add(service);
 		}
 

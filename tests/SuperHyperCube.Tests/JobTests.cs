@@ -189,6 +189,7 @@ namespace SuperHyperCube.Tests
 				game.StartPlaying();
 				game.GameState.TimeLeft = TimeSpan.FromSeconds(0.05);
 				game.Frames(2);
+				Assert.Equal(TimeSpan.Zero, game.GameState.TimeLeft);
 				Assert.Equal(GameScreen.Playing, game.GameState.Screen);
 				game.DropPiece();
 				Assert.Equal(GameScreen.GameOver, game.GameState.Screen);
@@ -206,10 +207,7 @@ namespace SuperHyperCube.Tests
 		{
 			using (var game = new TestGame())
 			{
-				game.StartPlaying();
-				game.GameState.TimeLeft = TimeSpan.Zero;
-				game.GameState.Score = 50;
-				game.DropPiece();
+				game.PlayToGameOver(50);
 				foreach (var key in new[] { Keys.Right, Keys.Space, Keys.Down, Keys.Space, Keys.Up, Keys.Left, Keys.Space })
 					game.Tap(key);
 				Assert.Equal("BZA - 50 pts", game.Texts[1]);
@@ -224,10 +222,7 @@ namespace SuperHyperCube.Tests
 		{
 			using (var game = new TestGame(null, Enumerable.Range(0, 10).Select(i => new Leader("BOB", 100 - i * 10)).ToArray()))
 			{
-				game.StartPlaying();
-				game.GameState.TimeLeft = TimeSpan.Zero;
-				game.GameState.Score = 55;
-				game.DropPiece();
+				game.PlayToGameOver(55);
 				foreach (var key in new[] { Keys.Space, Keys.Space, Keys.Space })
 					game.Tap(key);
 			}

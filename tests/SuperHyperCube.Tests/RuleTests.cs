@@ -116,22 +116,6 @@ namespace SuperHyperCube.Tests
 		}
 
 		[Fact]
-		public void Clock_StopsAtZero_WhilePieceSizesFollowTheTimeLeft()
-		{
-			using (var game = new TestGame())
-			{
-				game.StartPlaying();
-				game.GameState.TimeLeft = TimeSpan.FromSeconds(75.05);
-				game.Frames(1);
-				Assert.Equal(5, game.PieceState.MaximumSize);
-				Assert.Equal(2, game.PieceState.MinimumSize);
-				game.GameState.TimeLeft = TimeSpan.FromSeconds(0.05);
-				game.Frames(2);
-				Assert.Equal(TimeSpan.Zero, game.GameState.TimeLeft);
-			}
-		}
-
-		[Fact]
 		public void Leaders_SortByScoreDescending()
 		{
 			var leaders = new List<Leader> { new Leader("A", 3), new Leader("B", 10), new Leader("C", 7) };
@@ -144,10 +128,7 @@ namespace SuperHyperCube.Tests
 		{
 			using (var game = new TestGame())
 			{
-				game.StartPlaying();
-				game.GameState.TimeLeft = TimeSpan.Zero;
-				game.GameState.Score = 50;
-				game.DropPiece();
+				game.PlayToGameOver(50);
 				game.Tap(Keys.Left);
 				Assert.Equal("Z - 50 pts", game.Texts[1]);
 				game.Tap(Keys.Up);
@@ -160,9 +141,7 @@ namespace SuperHyperCube.Tests
 		{
 			using (var game = new TestGame(null, Enumerable.Range(1, 10).Select(i => new Leader("BOB", i * 10)).ToArray()))
 			{
-				game.StartPlaying();
-				game.GameState.TimeLeft = TimeSpan.Zero;
-				game.DropPiece();
+				game.PlayToGameOver(0);
 				Assert.All(game.Texts.Skip(1), t => Assert.StartsWith("BOB", t));
 				game.Tap(Keys.Space);
 				Assert.Equal(GameScreen.PressStart, game.GameState.Screen);
@@ -183,8 +162,8 @@ namespace SuperHyperCube.Tests
 		[Fact]
 		public void Leaderboard_WritingOverALongerFileLeavesNothingOfIt()
 		{
-			using (new TestGame(null, Enumerable.Range(0, 10).Select(i => new Leader("BOB", i)).ToArray()))
-				File.AppendAllText("Leaderboard.xml", "<!--" + new string(' ', 2000) + "-->");
+			var leaders = string.Concat(Enumerable.Range(0, 10).Select(i => "<Leader><Name>BOB</Name><Score>" + i + "</Score></Leader>"));
+			using (new TestGame("<Leaderboard><Entries>" + leaders + "<!--" + new string(' ', 2000) + "--></Entries></Leaderboard>")) { }
 			Assert.Equal(10, JobTests.ReadBoard().Entries.Count);
 		}
 

@@ -84,6 +84,15 @@ namespace SuperHyperCube.Tests
 			Frames(1);
 		}
 
+		/// <summary>Plays a game that ends with this score once its first piece is gone.</summary>
+		public void PlayToGameOver(int score)
+		{
+			StartPlaying();
+			GameState.TimeLeft = TimeSpan.Zero;
+			GameState.Score = score;
+			DropPiece();
+		}
+
 		public T Private<T>(object instance, string field)
 		{
 			return (T)instance.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(instance);
