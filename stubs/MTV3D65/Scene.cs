@@ -34,7 +34,7 @@ namespace MTV3D65
 	{
 		private TV_3DVECTOR position, rotation, center;
 		private TV_3DVECTOR scale = new TV_3DVECTOR(1, 1, 1);
-		private int groups;
+		private int groups, material;
 
 		public int AddWall(int texture, float x1, float z1, float x2, float z2, float height, float altitude = 0, float tileU = 1, float tileV = 1, bool useDefaultColor = false)
 		{
@@ -110,7 +110,9 @@ namespace MTV3D65
 			return TV_3DMATRIX.FromArray(m);
 		}
 
-		public void SetMaterial(int material, int group = -1) { }
+		public void SetMaterial(int material, int group = -1) { this.material = material; }
+
+		public int GetMaterial(int group) { return material; }
 
 		public void SetTexture(int texture) { }
 
@@ -243,6 +245,8 @@ namespace MTV3D65
 	public class TVMaterialFactory
 	{
 		public int CreateMaterial(string name = "") { return ++TVEngine.LastHandle; }
+
+		public void DeleteMaterial(int material) { }
 
 		public void SetAmbient(int material, float r, float g, float b, float a) { }
 

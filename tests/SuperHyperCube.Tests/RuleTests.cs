@@ -69,6 +69,16 @@ namespace SuperHyperCube.Tests
 		}
 
 		[Fact]
+		public void MathHelper_SlerpBetweenUnitVectorsWhoseDotRoundsAboveOne_GivesTheTarget()
+		{
+			var unit = new TV_3DVECTOR(1, 0, 4).Normalize();
+			Assert.True(unit.Dot(unit) > 1);
+			var halfway = MathHelper.Slerp(unit, unit, 0.5f);
+			Assert.Equal(unit.x, halfway.x);
+			Assert.Equal(unit.z, halfway.z);
+		}
+
+		[Fact]
 		public void Scoring_ThreePerfectFitsInARowRaiseTheMultiplier_AFitThatIsNotPerfectKeepsTheStreak()
 		{
 			using (var game = new TestGame())

@@ -402,6 +402,7 @@ namespace SuperHyperCube.Components {
 
 		protected override void DisposeInternal() {
 			mesh.Destroy();
+			MaterialFactory.DeleteMaterial(material);
 			Core.UnloadComponent(text);
 		}
 		Single xMalus;

@@ -124,7 +124,7 @@ namespace SuperHyperCube.Components {
 				} else if(ticks < 2.5f) {
 					instrAlpha = 1;
 				} else {
-					instrAlpha = (2.5f - ticks) * 2;
+					instrAlpha = (3 - ticks) * 2;
 				}
 			}
 
@@ -139,7 +139,7 @@ namespace SuperHyperCube.Components {
 				} else if(ticks < 6.5f) {
 					instrAlpha = 1;
 				} else {
-					instrAlpha = (6.5f - ticks) * 2;
+					instrAlpha = (7 - ticks) * 2;
 				}
 			}
 
@@ -154,11 +154,11 @@ namespace SuperHyperCube.Components {
 				} else if(ticks < 9.5f) {
 					instrAlpha = 1;
 				} else {
-					instrAlpha = (9.5f - ticks) * 2;
+					instrAlpha = (10 - ticks) * 2;
 				}
 			}
 
-			if(ticks > 10) {
+			if(ticks <= 0 || ticks > 10) {
 				curInstr = 0;
 			}
 		}

@@ -232,7 +232,7 @@ namespace SuperHyperCube.Structure
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (int)Format * 4 + (DepthBuffer ? 2 : 0) + (Fullscreen ? 1 : 0);
         }
 
         public SurfaceParameters Clone()

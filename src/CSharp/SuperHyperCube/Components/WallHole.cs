@@ -234,6 +234,7 @@ namespace SuperHyperCube.Components
 
 		protected override void DisposeInternal()
 		{
+			MaterialFactory.DeleteMaterial(mesh.GetMaterial(0));
 			mesh.Destroy();
 			blob.Destroy();
 			glow.Destroy();

@@ -122,6 +122,9 @@ namespace SuperHyperCube.Components
                     case HorizontalAlignment.Left:
                         transform.m41 = AttachmentPoint.x + FloatDistance;
                         break;
+                    case HorizontalAlignment.Center:
+                        transform.m41 = AttachmentPoint.x - fWidth * Scale * FontManager.BillboardScale / 20f;
+                        break;
                     case HorizontalAlignment.Right:
                         transform.m41 = AttachmentPoint.x - FloatDistance - fWidth * Scale * FontManager.BillboardScale / 10f;
                         break;

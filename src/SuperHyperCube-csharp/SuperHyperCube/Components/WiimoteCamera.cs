@@ -154,13 +154,13 @@ namespace SuperHyperCube.Components
                 calibrationRoll = calibrationRoll - destinationRoll;
             }
             if (InputEngine.IsKeyPressed(CONST_TV_KEY.TV_KEY_O))
-                startDist = (float)Math.Min(startDist - elapsedTime.TotalSeconds * 5, 15);
+                startDist = (float)Math.Max(startDist - elapsedTime.TotalSeconds * 5, 0);
             if (InputEngine.IsKeyPressed(CONST_TV_KEY.TV_KEY_P))
-                startDist = (float)Math.Max(startDist + elapsedTime.TotalSeconds * 5, 0);
+                startDist = (float)Math.Min(startDist + elapsedTime.TotalSeconds * 5, 15);
             if (InputEngine.IsKeyPressed(CONST_TV_KEY.TV_KEY_K))
-                factor = (float)Math.Min(factor - elapsedTime.TotalSeconds * 1, 2);
+                factor = (float)Math.Max(factor - elapsedTime.TotalSeconds * 1, 0);
             if (InputEngine.IsKeyPressed(CONST_TV_KEY.TV_KEY_L))
-                factor = (float)Math.Max(factor + elapsedTime.TotalSeconds * 1, 0);
+                factor = (float)Math.Min(factor + elapsedTime.TotalSeconds * 1, 2);
             if (updateViewFrustum)
                 camera.SetViewFrustum(fieldOfView, ViewState.FarPlane, ViewState.NearPlane);
             bool boost = InputEngine.IsKeyPressed(CONST_TV_KEY.TV_KEY_LEFTSHIFT);

@@ -110,7 +110,7 @@ namespace SuperHyperCube.Structure
                 return from;
             if (AlmostEqual(step, 1))
                 return to;
-            var omega = Math.Acos(Vector3.Dot(from, to));
+            var omega = Math.Acos(Clamp(Vector3.Dot(from, to), -1f, 1f));
             if (AlmostEqual(omega, 0))
                 return to;
             var fDenom = Math.Sin(omega);
