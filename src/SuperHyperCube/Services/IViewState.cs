@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using ComponentFramework.Modules;
 using MTV3D65;
-using VideoMemoryFormat = MTV3D65.CONST_TV_TEXTURE_FORMAT;
 
 namespace SuperHyperCube.Services
 {
