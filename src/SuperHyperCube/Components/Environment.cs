@@ -10,7 +10,7 @@ namespace SuperHyperCube.Components {
 
 	[AutoLoad]
 	class Environment : Component {
-		const Int32 DebrisCount = 384;
+		const int DebrisCount = 384;
 
 		[ServiceDependency]
 		public IViewState ViewState { private get; set; }
@@ -29,7 +29,7 @@ namespace SuperHyperCube.Components {
 
 		readonly List<TVMesh> DebrisTemplates = new List<TVMesh>();
 		AttachedText multiplierBigText;
-		Int32 lastMult;
+		int lastMult;
 
 		readonly TV_COLOR[] DebrisMaterialColors = new[] {
 			new TV_COLOR(1, 1, 1, 1),
@@ -57,7 +57,7 @@ namespace SuperHyperCube.Components {
 			for(int i = 0; i < DebrisCount; i++) {
 				var d = new Debris(Core, DebrisMaterialColors[RandomHelper.Random.Next(0, DebrisMaterialColors.Length)],
 													 DebrisTemplates[RandomHelper.Random.Next(0, DebrisTemplates.Count)],
-													 (Single)i / DebrisCount, shader);
+													 (float)i / DebrisCount, shader);
 				Core.LoadComponent(d);
 				debris.Add(d);
 			}
@@ -82,9 +82,9 @@ namespace SuperHyperCube.Components {
 				}
 
 				sinceChanged += elapsedTime;
-				multiplierBigText.AttachmentPoint = multiplierText.AttachmentPoint - Vector3.UnitZ * (Single)sinceChanged.TotalSeconds;
-				multiplierBigText.Opacity = (Single)Math.Max(1 - sinceChanged.TotalSeconds, 0);
-				multiplierBigText.Scale = (Single)sinceChanged.TotalSeconds * 2 + 2;
+				multiplierBigText.AttachmentPoint = multiplierText.AttachmentPoint - Vector3.UnitZ * (float)sinceChanged.TotalSeconds;
+				multiplierBigText.Opacity = (float)Math.Max(1 - sinceChanged.TotalSeconds, 0);
+				multiplierBigText.Scale = (float)sinceChanged.TotalSeconds * 2 + 2;
 			}
 		}
 		TimeSpan sinceChanged;
@@ -100,7 +100,7 @@ namespace SuperHyperCube.Components {
 		}
 
 		void CreateMeshTemplates() {
-			for(Int32 i = 0; i < 1; i++) {
+			for(int i = 0; i < 1; i++) {
 				TVMesh mesh = Scene.CreateMeshBuilder();
 				switch(i) {
 					case 0:

@@ -58,18 +58,18 @@ namespace SuperHyperCube.Components {
 			InputEngine.ClearKeyBuffer();
 		}
 
-		Boolean even;
+		bool even;
 
 		void GeneratePiece() {
 			//get random stuff
 			even = PieceState.MaximumSize == 2 || RandomHelper.Probability(0.5);
-			var set = new HashSet<Int32>();
+			var set = new HashSet<int>();
 			while(set.Count != 3 && (set.Count != 1 || !even || PieceState.MaximumSize >= 4)) {
 				if(set.Count == 1 && RandomHelper.Probability(1.0 / 3.0) && set.First() != 1 || set.Count == 2 && RandomHelper.Probability(2.0 / 3.0))
 					break;
 
-				for(Int32 i = 0; i < 2; i++) {
-					Int32 e = RandomHelper.Random.Next(PieceState.MinimumSize, PieceState.MaximumSize + 1);
+				for(int i = 0; i < 2; i++) {
+					int e = RandomHelper.Random.Next(PieceState.MinimumSize, PieceState.MaximumSize + 1);
 					if(even && e % 2 != 0 || !even && e % 2 == 0)
 						if(e == 1)
 							e++;
@@ -102,7 +102,7 @@ namespace SuperHyperCube.Components {
 			}
 
 			//build up the cluster
-			var first = new PieceCell(new TV_3DVECTOR(RandomHelper.Random.Next(0, (Int32)max.x), RandomHelper.Random.Next(0, (Int32)max.y), RandomHelper.Random.Next(0, (Int32)max.z)), max);
+			var first = new PieceCell(new TV_3DVECTOR(RandomHelper.Random.Next(0, (int)max.x), RandomHelper.Random.Next(0, (int)max.y), RandomHelper.Random.Next(0, (int)max.z)), max);
 			Cells.Add(first.Position, first);
 
 			var cell = first;
@@ -181,9 +181,9 @@ namespace SuperHyperCube.Components {
 			PieceState.Size = PieceState.Maximum - PieceState.Minimum;
 			mesh.SetMeshCenter(PieceState.Center.x, PieceState.Center.y, PieceState.Center.z);
 		}
-		Boolean thetaIdle, phiIdle, rhoIdle;
-		Double phiBuffer;
-		Double thetaBuffer;
+		bool thetaIdle, phiIdle, rhoIdle;
+		double phiBuffer;
+		double thetaBuffer;
 		double rhoBuffer;
 
 		public override void Update(System.TimeSpan elapsedTime) {
@@ -272,22 +272,22 @@ namespace SuperHyperCube.Components {
 					GameState.WallsInARow = 0;
 					GameState.Multiplier = Math.Max(1, GameState.Multiplier - 2);
 					ViewState.CamShake = new TV_3DVECTOR(RandomHelper.Between(1.5, 2.5), RandomHelper.Between(1.5, 2.5), 0);
-					xSpeed = RandomHelper.Centered(oldMovementSpeed) * (Single)elapsedTime.TotalSeconds;
-					destinationRho = RandomHelper.Centered(Math.PI / 2) * (Single)elapsedTime.TotalSeconds * RotateSpeed;
+					xSpeed = RandomHelper.Centered(oldMovementSpeed) * (float)elapsedTime.TotalSeconds;
+					destinationRho = RandomHelper.Centered(Math.PI / 2) * (float)elapsedTime.TotalSeconds * RotateSpeed;
 					PieceState.Depth = PieceState.WallDistance - halfThicknessInZ;
 				} else {
 					movementSpeed = 5F;
-					movingSpeed = (Single)elapsedTime.TotalSeconds * 2;
+					movingSpeed = (float)elapsedTime.TotalSeconds * 2;
 				}
 				alreadyChecked = true;
 			} else if(lostTheGame) {
 				xSpeed = xSpeed * 0.9F;
-				ySpeed += -(0.1F + oldMovementSpeed / 16F) * (Single)elapsedTime.TotalSeconds;
+				ySpeed += -(0.1F + oldMovementSpeed / 16F) * (float)elapsedTime.TotalSeconds;
 
 				xMalus += xSpeed;
 				yMalus += ySpeed;
 
-				var newAlpha = 1 - Math.Min(1, (Single)Math.Pow(yMalus / -6F, 2));
+				var newAlpha = 1 - Math.Min(1, (float)Math.Pow(yMalus / -6F, 2));
 				MaterialFactory.SetDiffuse(material, 0.8F, 0.8F, 0.8F, newAlpha);
 				text.Opacity = newAlpha;
 
@@ -304,9 +304,9 @@ namespace SuperHyperCube.Components {
 				currentPhi = MathHelper.Lerp(currentPhi, destinationPhi, 0.5);
 				currentRho = MathHelper.Lerp(currentRho, destinationRho, 0.5);
 
-				thetaDiff = (Single)(currentTheta - oldTheta);
-				phiDiff = (Single)(currentPhi - oldPhi);
-				rhoDiff = (Single)(currentRho - oldRho);
+				thetaDiff = (float)(currentTheta - oldTheta);
+				phiDiff = (float)(currentPhi - oldPhi);
+				rhoDiff = (float)(currentRho - oldRho);
 
 				thetaIdle = MathHelper.AlmostEqual(thetaDiff, 0);
 				phiIdle = MathHelper.AlmostEqual(phiDiff, 0);
@@ -323,12 +323,12 @@ namespace SuperHyperCube.Components {
 
 				currentRho += destinationRho;
 
-				rhoDiff = (Single)(currentRho - oldRho);
+				rhoDiff = (float)(currentRho - oldRho);
 
 				mesh.RotateZ(rhoDiff);
 			}
 
-			movingSpeed = MathHelper.Lerp(movingSpeed, (Single)elapsedTime.TotalSeconds * movementSpeed, Acceleration);
+			movingSpeed = MathHelper.Lerp(movingSpeed, (float)elapsedTime.TotalSeconds * movementSpeed, Acceleration);
 
 			PieceState.Depth += movingSpeed;
 			mesh.SetPosition(xMalus, yMalus, PieceState.Depth);
@@ -340,12 +340,12 @@ namespace SuperHyperCube.Components {
 
 			if(sinceSpawned.TotalSeconds < FadeInTime) {
 				sinceSpawned += elapsedTime;
-				var newAlpha = (Single)Math.Min(Math.Sqrt(Math.Min(sinceSpawned.TotalSeconds, FadeInTime)) / FadeInTime, 1);
+				var newAlpha = (float)Math.Min(Math.Sqrt(Math.Min(sinceSpawned.TotalSeconds, FadeInTime)) / FadeInTime, 1);
 				MaterialFactory.SetDiffuse(material, 0.8F, 0.8F, 0.8F, newAlpha);
 				text.Opacity = newAlpha;
 			} else if(!lostTheGame) {
 				text.Opacity = 1 - Math.Min(Math.Max(Math.Abs(thetaDiff), Math.Max(Math.Abs(phiDiff), Math.Abs(rhoDiff))) / 22.5F.ToRadians(), 1);
-				text.Opacity *= 1 - (Single)Math.Pow(Math.Min(PieceState.Depth / PieceState.WallDistance, 1), 5);
+				text.Opacity *= 1 - (float)Math.Pow(Math.Min(PieceState.Depth / PieceState.WallDistance, 1), 5);
 			}
 
 			if(PieceState.Depth >= PieceState.WallDistance) {
@@ -373,9 +373,9 @@ namespace SuperHyperCube.Components {
 		}
 
 		OrientedFace currentFace;
-		Boolean alreadyChecked;
-		Boolean lostTheGame;
-		Boolean hasEvented;
+		bool alreadyChecked;
+		bool lostTheGame;
+		bool hasEvented;
 
 		void CheckWallCollision() {
 			if(PieceState.AcceptedOrientations.TryGetValue(currentFace, out perfectFit)) {
@@ -405,11 +405,11 @@ namespace SuperHyperCube.Components {
 			MaterialFactory.DeleteMaterial(material);
 			Core.UnloadComponent(text);
 		}
-		Single xMalus;
-		Single yMalus;
-		Single xSpeed;
-		Single ySpeed;
-		Single oldMovementSpeed;
-		Boolean perfectFit;
+		float xMalus;
+		float yMalus;
+		float xSpeed;
+		float ySpeed;
+		float oldMovementSpeed;
+		bool perfectFit;
 	}
 }
