@@ -160,7 +160,7 @@ namespace SuperHyperCube.Components
             if (GameState.Screen != GameScreen.GameOver)
                 return;
 
-            var scoreColor = Color.FromArgb((int)((MathHelper.Clamp(255 * sinceAppeared.TotalSeconds, 0, 255))), 255, 255, 255);
+            var scoreColor = Color.FromArgb((int)MathHelper.Clamp(255 * sinceAppeared.TotalSeconds, 0, 255), 255, 255, 255);
             var linePosition = new TV_2DVECTOR(0, -viewport.GetHeight() / 3f);
             linePosition.y += FontManager.DrawLine("MASTERS OF ROTATION!",
                 HorizontalAlignment.Center, VerticalAlignment.Center,
@@ -171,7 +171,7 @@ namespace SuperHyperCube.Components
             foreach (var leader in board.Entries)
             {
                 var otherColor = letterPosition < 3 && leader == currentLeader ?
-                    Color.FromArgb((int)((MathHelper.Clamp((Math.Sin(_time) * 127 + 192), 0, 255))), 255, 255, 255) :
+                    Color.FromArgb((int)MathHelper.Clamp(Math.Sin(_time) * 127 + 192, 0, 255), 255, 255, 255) :
                     scoreColor;
                 linePosition.y += FontManager.DrawLine("{0} - {1} pts".Fmt(leader.Name, leader.Score),
                     HorizontalAlignment.Center, VerticalAlignment.Center,

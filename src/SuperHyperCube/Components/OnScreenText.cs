@@ -99,7 +99,7 @@ namespace SuperHyperCube.Components {
 				sinceScoreUp = TimeSpan.Zero;
 			}
 			sinceScoreUp += elapsedTime;
-			scoreColor = Color.FromArgb(255, 255, 255, (int)Math.Min(sinceScoreUp.TotalSeconds * 255 + 0, 255));
+			scoreColor = Color.FromArgb(255, 255, 255, (int)Math.Min(sinceScoreUp.TotalSeconds * 255, 255));
 
 			if(GameState.Screen != GameScreen.Playing) {
 				sinceStarted = TimeSpan.Zero;

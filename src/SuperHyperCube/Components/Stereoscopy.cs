@@ -145,7 +145,7 @@ namespace SuperHyperCube.Components
             if (!MathHelper.AlmostEqual(ViewState.CamShake, Structure.Vector3.Zero))
             {
                 shake = ViewState.CamShake;
-                ViewState.CamShake = Structure.Vector3.ComponentWiseProduct(ViewState.CamShake, new TV_3DVECTOR((float)RandomHelper.Between(0.7f, 0.95f) * (RandomHelper.Probability(0.5) ? -1 : 1), (float)RandomHelper.Between(0.7f, 0.95f) * (RandomHelper.Probability(0.5) ? -1 : 1), 0.0f));
+                ViewState.CamShake = Structure.Vector3.ComponentWiseProduct(ViewState.CamShake, new TV_3DVECTOR(RandomHelper.Between(0.7f, 0.95f) * (RandomHelper.Probability(0.5) ? -1 : 1), RandomHelper.Between(0.7f, 0.95f) * (RandomHelper.Probability(0.5) ? -1 : 1), 0.0f));
             }
 
             var newPosition = position + right * (-ViewState.EyeSeparation) + shake;

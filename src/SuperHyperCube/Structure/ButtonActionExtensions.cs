@@ -32,10 +32,10 @@ namespace SuperHyperCube.Structure
         /// <returns>The new state based on the value.</returns>
         public static ButtonAction NextState(this ButtonAction last, bool down)
         {
-            if ((last == ButtonAction.Pressed && down)) return ButtonAction.Down;
-            if ((MathHelper.In(last, ButtonAction.Down, ButtonAction.Pressed) && !down)) return ButtonAction.Released;
-            if ((last == ButtonAction.Released && !down)) return ButtonAction.Idle;
-            if ((MathHelper.In(last, ButtonAction.Idle, ButtonAction.Released) && down)) return ButtonAction.Pressed;
+            if (last == ButtonAction.Pressed && down) return ButtonAction.Down;
+            if (MathHelper.In(last, ButtonAction.Down, ButtonAction.Pressed) && !down) return ButtonAction.Released;
+            if (last == ButtonAction.Released && !down) return ButtonAction.Idle;
+            if (MathHelper.In(last, ButtonAction.Idle, ButtonAction.Released) && down) return ButtonAction.Pressed;
             return last;
         }
 

@@ -57,7 +57,7 @@ namespace SuperHyperCube.Structure
 
         public static float Length(this TV_3DVECTOR vector) { return (float)Math.Sqrt(vector.x * vector.x + vector.y * vector.y + vector.z * vector.z); }
 
-        public static float Distance(this TV_3DVECTOR a, TV_3DVECTOR b) { return Structure.Vector3.Length(b - a); }
+        public static float Distance(this TV_3DVECTOR a, TV_3DVECTOR b) { return Length(b - a); }
 
         public static TV_3DVECTOR Clamp(this TV_3DVECTOR vector, TV_3DVECTOR reflectiveBound) { return vector.Clamp(-1.0f * reflectiveBound, reflectiveBound); }
 
@@ -75,9 +75,9 @@ namespace SuperHyperCube.Structure
         {
             return new TV_3DVECTOR
             (
-                MathHelper.AlmostEqual(vector.x, 0.0, epsilon) ? 0.0f : (MathHelper.AlmostEqual(vector.x, -1.0, epsilon) ? -1.0f : (MathHelper.AlmostEqual(vector.x, 1.0, epsilon) ? (1.0f) : (vector.x))),
-                MathHelper.AlmostEqual(vector.y, 0.0, epsilon) ? 0.0f : (MathHelper.AlmostEqual(vector.y, -1.0, epsilon) ? -1.0f : (MathHelper.AlmostEqual(vector.y, 1.0, epsilon) ? (1.0f) : (vector.y))),
-                MathHelper.AlmostEqual(vector.z, 0.0, epsilon) ? 0.0f : (MathHelper.AlmostEqual(vector.z, -1.0, epsilon) ? -1.0f : (MathHelper.AlmostEqual(vector.z, 1.0, epsilon) ? (1.0f) : (vector.z)))
+                MathHelper.AlmostEqual(vector.x, 0.0, epsilon) ? 0.0f : (MathHelper.AlmostEqual(vector.x, -1.0, epsilon) ? -1.0f : (MathHelper.AlmostEqual(vector.x, 1.0, epsilon) ? 1.0f : vector.x)),
+                MathHelper.AlmostEqual(vector.y, 0.0, epsilon) ? 0.0f : (MathHelper.AlmostEqual(vector.y, -1.0, epsilon) ? -1.0f : (MathHelper.AlmostEqual(vector.y, 1.0, epsilon) ? 1.0f : vector.y)),
+                MathHelper.AlmostEqual(vector.z, 0.0, epsilon) ? 0.0f : (MathHelper.AlmostEqual(vector.z, -1.0, epsilon) ? -1.0f : (MathHelper.AlmostEqual(vector.z, 1.0, epsilon) ? 1.0f : vector.z))
             );
         }
 
@@ -133,9 +133,9 @@ namespace SuperHyperCube.Structure
         {
             if (vectors.Count() < 2) throw new InvalidOperationException();
 
-            TV_3DVECTOR result = Structure.Vector3.Min(vectors.First(), vectors.ElementAt(1));
+            TV_3DVECTOR result = Min(vectors.First(), vectors.ElementAt(1));
             foreach (var vector in vectors.Skip(2))
-                result = Structure.Vector3.Min(result, vector);
+                result = Min(result, vector);
             return result;
         }
 
@@ -148,9 +148,9 @@ namespace SuperHyperCube.Structure
         {
             if (vectors.Count() < 2) throw new InvalidOperationException();
 
-            TV_3DVECTOR result = Structure.Vector3.Max(vectors.First(), vectors.ElementAt(1));
+            TV_3DVECTOR result = Max(vectors.First(), vectors.ElementAt(1));
             foreach (var vector in vectors.Skip(2))
-                result = Structure.Vector3.Max(result, vector);
+                result = Max(result, vector);
             return result;
         }
 
