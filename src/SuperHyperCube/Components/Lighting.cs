@@ -6,12 +6,12 @@ using SuperHyperCube.Structure;
 namespace SuperHyperCube.Components
 {
 	[AutoLoad]
-	internal class Lighting : ComponentFramework.Modules.Component
+	internal class Lighting : Component
 	{
 		#region IGameState
 
 		[ServiceDependency]
-		public SuperHyperCube.Services.IGameState GameState { private get; set; }
+		public IGameState GameState { private get; set; }
 
 		#endregion
 

@@ -7,12 +7,12 @@ using SuperHyperCube.Structure;
 namespace SuperHyperCube.Components
 {
 	[AutoLoad]
-	class PieceSpawner : ComponentFramework.Modules.Component
+	class PieceSpawner : Component
 	{
 		#region IGameState
 
 		[ServiceDependency]
-		public SuperHyperCube.Services.IGameState GameState { private get; set; }
+		public IGameState GameState { private get; set; }
 
 		#endregion
 

@@ -7,7 +7,7 @@ using System;
 namespace SuperHyperCube.Components
 {
 	[AutoLoad]
-	class RoamingCamera : ComponentFramework.Modules.Component
+	class RoamingCamera : Component
 	{
 		private TVCamera camera;
 		private TimeSpan accumulator;
@@ -26,7 +26,7 @@ namespace SuperHyperCube.Components
 		#region IGameState
 
 		[ServiceDependency]
-		public SuperHyperCube.Services.IGameState GameState { private get; set; }
+		public IGameState GameState { private get; set; }
 
 		#endregion
 

@@ -25,7 +25,7 @@ namespace SuperHyperCube.Services
 		GameOver
 	}
 
-    internal class GameState : ComponentFramework.Modules.Service, SuperHyperCube.Services.IGameState
+    internal class GameState : Service, IGameState
     {
         #region IGameState
 
@@ -45,20 +45,20 @@ namespace SuperHyperCube.Services
 		#endregion
 		#region IInputState
 
-		[ComponentFramework.Modules.ServiceDependency]
-		public SuperHyperCube.Services.IInputState InputState { get; set; }
+		[ServiceDependency]
+		public IInputState InputState { get; set; }
 
 		#endregion
 		#region IPieceState
 
-		[ComponentFramework.Modules.ServiceDependency]
-		public SuperHyperCube.Services.IPieceState PieceState { get; set; }
+		[ServiceDependency]
+		public IPieceState PieceState { get; set; }
 
 		#endregion
 		#region IKeyboardState
 
-		[ComponentFramework.Modules.ServiceDependency]
-		public SuperHyperCube.Services.IKeyboardState KeyboardState { get; set; }
+		[ServiceDependency]
+		public IKeyboardState KeyboardState { get; set; }
 
 		#endregion
 
