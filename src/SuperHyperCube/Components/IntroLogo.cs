@@ -274,21 +274,21 @@ internal class IntroLogo : Component {
         new TV_3DVECTOR(0, 2, 0), new TV_3DVECTOR(1, 2, 0), new TV_3DVECTOR(2, 2, 0),
         new TV_3DVECTOR(0, 1, 0),
         new TV_3DVECTOR(0, 0, 0), new TV_3DVECTOR(1, 0, 0), new TV_3DVECTOR(2, 0, 0)
-    }) { Order = 0, Pitch = (float)Math.PI/2 });
+    }) { Order = 0, Pitch = MathHelper.HalfPi });
 
     // U
     cube.Add(new Letter(Scene.CreateMeshBuilder(), mat, new List<TV_3DVECTOR> {
         new TV_3DVECTOR(0, 2, 0),                 new TV_3DVECTOR(2, 2, 0),
         new TV_3DVECTOR(2, 1, 0), new TV_3DVECTOR(0, 1, 0),
         new TV_3DVECTOR(0, 0, 0), new TV_3DVECTOR(1, 0, 0), new TV_3DVECTOR(2, 0, 0)
-    }) { Order = 1, Pitch = (float)Math.PI/2 });
+    }) { Order = 1, Pitch = MathHelper.HalfPi });
     
     // B
     cube.Add(new Letter(Scene.CreateMeshBuilder(), mat, new List<TV_3DVECTOR> {
         new TV_3DVECTOR(0, 2, 0),
         new TV_3DVECTOR(0, 1, 0), new TV_3DVECTOR(1, 1, 0), new TV_3DVECTOR(2, 1, 0),
         new TV_3DVECTOR(0, 0, 0), new TV_3DVECTOR(1, 0, 0), new TV_3DVECTOR(2, 0, 0)
-    }) { Order = 2, Pitch = (float)Math.PI });
+    }) { Order = 2, Pitch = MathHelper.Pi });
 
     // E
     cube.Add(new Letter(Scene.CreateMeshBuilder(), mat, new List<TV_3DVECTOR> {
@@ -310,9 +310,9 @@ internal class IntroLogo : Component {
     if (GameState.Screen != GameScreen.PressStart) {
       
       sinceStart = TimeSpan.Zero;
-      cube[0].Pitch = (float)Math.PI / 2;
-      cube[1].Pitch = (float)Math.PI / 2;
-      cube[2].Pitch = (float)Math.PI;
+      cube[0].Pitch = MathHelper.HalfPi;
+      cube[1].Pitch = MathHelper.HalfPi;
+      cube[2].Pitch = MathHelper.Pi;
 
       return;
     

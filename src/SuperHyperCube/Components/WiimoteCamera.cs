@@ -114,7 +114,7 @@ namespace SuperHyperCube.Components
                 ledPosition.y = (points[0].Position.Y + points[1].Position.Y) / 2 - 0.5f;
                 ledPosition.z = startDist - factor / (float)dist;
                 ledPosition.y -= (float)(dist * Math.Tan(-accelState.Y / MathHelper.HalfPi) * YCompensation);
-                destinationRoll = (float)(-Math.Atan2(diffY, diffX)) - accelState.X * (float)(Math.PI / 2);
+                destinationRoll = (float)(-Math.Atan2(diffY, diffX)) - accelState.X * MathHelper.HalfPi;
 
                 ledPosition += calibrationPosition;
                 destinationRoll += calibrationRoll;

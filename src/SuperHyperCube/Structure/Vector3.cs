@@ -81,7 +81,7 @@ namespace SuperHyperCube.Structure
             );
         }
 
-        public static TV_3DVECTOR AlmostClamp(this TV_3DVECTOR vector) { return vector.AlmostClamp(0.01f); }
+        public static TV_3DVECTOR AlmostClamp(this TV_3DVECTOR vector) { return vector.AlmostClamp(MathHelper.Epsilon); }
 
         public static bool IsInside(this TV_3DVECTOR vector, TV_3DVECTOR reflectiveBound)
         {
