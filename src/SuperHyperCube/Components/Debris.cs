@@ -54,7 +54,7 @@ namespace SuperHyperCube.Components {
 		readonly float appearProbability;
 
 		readonly TV_COLOR templateColor;
-		double c = -Math.PI;
+		double idlePhase = -Math.PI;
 
 		const float FlyBaseHeight = -9;
 		const float FlyFadeOutHeight = 10;
@@ -124,10 +124,10 @@ namespace SuperHyperCube.Components {
 			if(GameState.Screen == GameScreen.Playing) {
 				factor = GameState.Multiplier / 5f;
 			} else {
-				c += 0.001;
-				if(c > Math.PI * 2) c -= Math.PI * 2;
+				idlePhase += 0.001;
+				if(idlePhase > Math.PI * 2) idlePhase -= Math.PI * 2;
 
-				factor = (float)Math.Cos(c) * 2 + 2;
+				factor = (float)Math.Cos(idlePhase) * 2 + 2;
 			}
 
 			appears = factor >= appearProbability;

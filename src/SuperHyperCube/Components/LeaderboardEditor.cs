@@ -165,20 +165,20 @@ namespace SuperHyperCube.Components
             linePosition.y += FontManager.DrawLine("MASTERS OF ROTATION!",
                 HorizontalAlignment.Center, VerticalAlignment.Center,
                 linePosition, scoreColor).y * 2;
-            _time += 0.25;
-            if (_time > Math.PI * 2)
-                _time -= Math.PI * 2;
+            blinkPhase += 0.25;
+            if (blinkPhase > Math.PI * 2)
+                blinkPhase -= Math.PI * 2;
             foreach (var leader in board.Entries)
             {
                 var otherColor = letterPosition < 3 && leader == currentLeader ?
-                    Color.FromArgb((int)MathHelper.Clamp(Math.Sin(_time) * 127 + 192, 0, 255), 255, 255, 255) :
+                    Color.FromArgb((int)MathHelper.Clamp(Math.Sin(blinkPhase) * 127 + 192, 0, 255), 255, 255, 255) :
                     scoreColor;
                 linePosition.y += FontManager.DrawLine("{0} - {1} pts".Fmt(leader.Name, leader.Score),
                     HorizontalAlignment.Center, VerticalAlignment.Center,
                     linePosition, otherColor).y;
             }
         }
-        private double _time;
+        private double blinkPhase;
         protected override void DisposeInternal()
         {
             try

@@ -30,18 +30,18 @@ namespace SuperHyperCube.Components {
 			MarginSize
 		);
 
-		#region BoggleConstants
+		#region LayoutConstants
 		private const int MarginSize = 10;
 		private const float MarginAspect = 4.0f / 3.0f;
 		private const float LineHeight = 0.7f;
-		#endregion BoggleConstants
+		#endregion LayoutConstants
 
 
 		TVViewport viewport;
 
 		TimeSpan sinceStarted;
 
-		double c;
+		double blinkPhase;
 
 		#region score
 		int lastScore = 0;
@@ -76,20 +76,18 @@ namespace SuperHyperCube.Components {
 		#endregion GameMaterials
 
 		public override void Update(TimeSpan elapsedTime) {
-			bool isMaxTime, isRecord;
+			var timeLeft = GameState.TimeLeft;
 
-			var maxTime = GameState.TimeLeft;
+			var isAlmostOver = timeLeft.TotalSeconds < 10;
+			var isRunningOut = !isAlmostOver && timeLeft.TotalSeconds < 20;
 
-			isMaxTime = maxTime.TotalSeconds < 10;
-			isRecord = !isMaxTime && maxTime.TotalSeconds < 20;
+			blinkPhase += isAlmostOver ? 0.3 : 0.15;
+			if(blinkPhase > Math.PI * 2) blinkPhase -= Math.PI * 2;
+			var intensity = (int)MathHelper.Clamp(Math.Sin(blinkPhase) * 127 + 192, 0, 255);
 
-			c += isMaxTime ? 0.3 : 0.15;
-			if(c > Math.PI * 2) c -= Math.PI * 2;
-			var intensity = (int)MathHelper.Clamp(Math.Sin(c) * 127 + 192, 0, 255);
-
-			timeColor = isRecord
+			timeColor = isRunningOut
 				? Color.FromArgb(intensity, 255, 255, 0)
-				: isMaxTime
+				: isAlmostOver
 					? Color.FromArgb(intensity, 255, 0, 127)
 					: Color.White;
 
@@ -111,54 +109,54 @@ namespace SuperHyperCube.Components {
 		}
 
 		void ManageInstructions() {
-			var ticks = (float)sinceStarted.TotalSeconds;
+			var seconds = (float)sinceStarted.TotalSeconds;
 
-			if(ticks > 0 && ticks < 3) {
+			if(seconds > 0 && seconds < 3) {
 				curInstr = bTexture;
 
 				curCenterX = (int)bCenter.x;
 				curCenterY = (int)bCenter.y;
 
-				if(ticks < 0.5f) {
-					instrAlpha = ticks * 2;
-				} else if(ticks < 2.5f) {
+				if(seconds < 0.5f) {
+					instrAlpha = seconds * 2;
+				} else if(seconds < 2.5f) {
 					instrAlpha = 1;
 				} else {
-					instrAlpha = (3 - ticks) * 2;
+					instrAlpha = (3 - seconds) * 2;
 				}
 			}
 
-			if(ticks > 3 && ticks < 7) {
+			if(seconds > 3 && seconds < 7) {
 				curInstr = rotTexture;
 
 				curCenterX = (int)rotCenter.x;
 				curCenterY = (int)rotCenter.y;
 
-				if(ticks < 3.5f) {
-					instrAlpha = (ticks - 3) * 2;
-				} else if(ticks < 6.5f) {
+				if(seconds < 3.5f) {
+					instrAlpha = (seconds - 3) * 2;
+				} else if(seconds < 6.5f) {
 					instrAlpha = 1;
 				} else {
-					instrAlpha = (7 - ticks) * 2;
+					instrAlpha = (7 - seconds) * 2;
 				}
 			}
 
-			if(ticks > 7 && ticks < 10) {
+			if(seconds > 7 && seconds < 10) {
 				curInstr = aTexture;
 
 				curCenterX = (int)aCenter.x;
 				curCenterY = (int)aCenter.y;
 
-				if(ticks < 7.5f) {
-					instrAlpha = (ticks - 7) * 2;
-				} else if(ticks < 9.5f) {
+				if(seconds < 7.5f) {
+					instrAlpha = (seconds - 7) * 2;
+				} else if(seconds < 9.5f) {
 					instrAlpha = 1;
 				} else {
-					instrAlpha = (10 - ticks) * 2;
+					instrAlpha = (10 - seconds) * 2;
 				}
 			}
 
-			if(ticks <= 0 || ticks > 10) {
+			if(seconds <= 0 || seconds > 10) {
 				curInstr = 0;
 			}
 		}
