@@ -48,7 +48,7 @@ namespace SuperHyperCube.Services
 
         public TVRenderSurface LockSurface(SurfaceParameters parameters)
         {
-            var surface = surfaces.FirstOrDefault(x => { return x.Value.Parameters == parameters && !x.Value.Locked; }).Key;
+            var surface = surfaces.FirstOrDefault(x => x.Value.Parameters == parameters && !x.Value.Locked).Key;
 
             if (surface == null)
             {
